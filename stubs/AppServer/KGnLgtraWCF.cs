@@ -11,7 +11,7 @@ using ComBridge.ServiceReference;
 
 namespace AppServer
 {
-    [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession)]
+    [ServiceBehavior(InstanceContextMode = InstanceContextMode.PerSession, IncludeExceptionDetailInFaults = true)]
     public class KGnLgtraWCF : IAppServerService
     {
         private string usuario;
