@@ -76,7 +76,7 @@ namespace AppServer
 
         public int Generic(object[] pDataIN, out object[] pDataOUT)
         {
-            Registra("Generic", pDataIN);
+            Registra("Generic", (object)pDataIN);
             pDataOUT = pDataIN;
             return pDataIN.Length;
         }
@@ -100,19 +100,19 @@ namespace AppServer
 
         public int GenerarRMT(object[] pDataIN)
         {
-            Registra("GenerarRMT", pDataIN);
+            Registra("GenerarRMT", (object)pDataIN);
             return pDataIN.Length;
         }
 
         public void AsignaEmpresa(object[] pDataIN)
         {
-            Registra("AsignaEmpresa", pDataIN);
+            Registra("AsignaEmpresa", (object)pDataIN);
             empresa = Convert.ToString(pDataIN[0]);
         }
 
         public int EjecutarSQL(object[] pDataIN, out object[] pDataOUT, out string pStError)
         {
-            Registra("EjecutarSQL", pDataIN);
+            Registra("EjecutarSQL", (object)pDataIN);
             pDataOUT = new object[] { empresa }.Concat(pDataIN).ToArray();
             pStError = "";
             return pDataIN.Length;
@@ -135,7 +135,7 @@ namespace AppServer
         public object AS_DataRequest(string ProviderName, object[] Data)
         {
             Proveedor("AS_DataRequest", ProviderName, Data);
-            return Eco(ProviderName, Data);
+            return Eco(ProviderName, Data.Length, Data);
         }
 
         public object AS_GetProviderNames()

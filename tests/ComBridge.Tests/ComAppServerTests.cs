@@ -158,8 +158,8 @@ namespace ComBridge.Tests
         public void AS_DataRequest_EnviaDatosYDBNullComoVacio()
         {
             Login();
-            Assert.Equal("dsp:[a, 2]", server.AS_DataRequest("dsp", new object[] { "a", 2 }));
-            Assert.Equal("dsp:[]", server.AS_DataRequest("dsp", DBNull.Value));
+            Assert.Equal("dsp:2:[a, 2]", server.AS_DataRequest("dsp", new object[] { "a", 2 }));
+            Assert.Equal("dsp:1:[]", server.AS_DataRequest("dsp", DBNull.Value));
         }
 
         [Fact]
