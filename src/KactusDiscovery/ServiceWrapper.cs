@@ -3,13 +3,13 @@ using System.ServiceModel;
 namespace KactusDiscovery
 {
     /*
-     * Canal WCF (net.tcp, con sesion) hacia el servicio {service} del servidor {server}, p.ej. ("localhost:8733", "KGnLgtraWCF")
+     * Canal WCF (net.tcp, con sesion y seguridad de transporte) hacia el servicio {service} del servidor {server}, p.ej. ("localhost:8733", "KGnLgtraWCF")
      * */
     public class ServiceWrapper<T>
     {
         public ServiceWrapper(string server, string service)
         {
-            ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), new EndpointAddress("net.tcp://" + server + "/" + service));
+            ChannelFactory<T> factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.Transport), new EndpointAddress("net.tcp://" + server + "/" + service));
             Channel = factory.CreateChannel();
         }
 

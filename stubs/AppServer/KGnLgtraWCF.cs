@@ -21,7 +21,7 @@ namespace AppServer
         public static ServiceHost Abrir(string direccion)
         {
             ServiceHost host = new ServiceHost(typeof(KGnLgtraWCF));
-            host.AddServiceEndpoint(typeof(IAppServerService), new NetTcpBinding(SecurityMode.None), direccion);
+            host.AddServiceEndpoint(typeof(IAppServerService), new NetTcpBinding(SecurityMode.Transport), direccion);
             host.Open();
             return host;
         }
