@@ -1,7 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
-using ComBridge;
 using Midas;
 
 namespace ComBridge
@@ -271,10 +270,10 @@ namespace ComBridge
         {
             if (com != null)
             {
-                if (((IClientChannel)(com)).State == CommunicationState.Faulted)
-                    ((IClientChannel)(com)).Abort();
+                if (((IClientChannel)com).State == CommunicationState.Faulted)
+                    ((IClientChannel)com).Abort();
                 else
-                    ((ICommunicationObject)((IClientChannel)(com))).Close();
+                    ((IClientChannel)com).Close();
             }
         }
 
@@ -415,8 +414,7 @@ namespace ComBridge
             try
             {
                 object[] o = (object[])pDataIN;
-                int valor = com.GenerarRMT(o);
-                return valor;
+                return com.GenerarRMT(o);
             }
             catch (FaultException ex)
             {
