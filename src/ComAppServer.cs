@@ -240,8 +240,8 @@ namespace ComBridge
         private object g_data_in;
         private object g_data_out;
         private string g_Txterror;
-        private string g_valueA;
-        private string g_valueB;
+        private string g_server;
+        private string g_service;
 
 
         /*
@@ -249,17 +249,17 @@ namespace ComBridge
          * */
         private void InicializaServer()
         {
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_server, g_service);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
                 throw new COMException(g_Txterror);            
         }
         
-        public void Set_Appserver(string valueA, string valueB)
+        public void Set_Appserver(string server, string service)
         {
             /*para volver a inicializar el server de arriba */
-            g_valueA = valueA;
-            g_valueB = valueB;
-            com = new KactusDiscovery.ServiceWrapper<ComBridge.ServiceReference.IAppServerService>(valueA,valueB).Channel;
+            g_server = server;
+            g_service = service;
+            com = new KactusDiscovery.ServiceWrapper<ComBridge.ServiceReference.IAppServerService>(server,service).Channel;
         }
 
         private void OnChannelFaulted(object sender, EventArgs e)

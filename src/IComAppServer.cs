@@ -7,7 +7,7 @@ namespace ComBridge
     [Guid("B1486755-FCB6-4FCF-8235-AE15DE24AB2A")]
     public interface IComAppServer
     {
-        void Set_Appserver(string valueA, string valueB);
+        void Set_Appserver(string server, string service);
         int ProgramLogin(object p_data_in, out object p_data_out, out string p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         DateTime BuscarFechaServidor();
