@@ -102,7 +102,7 @@ namespace ComBridge
             }
             catch (TimeoutException e)
             {
-                throw new COMException(e.GetType().FullName + Message);
+                throw new COMException(e.GetType().FullName + MensajeInactividad);
             }
             catch (Exception e) {
                 throw new COMException(e.GetType().FullName + e.Message);
@@ -124,7 +124,7 @@ namespace ComBridge
             }
             catch (TimeoutException e)
             {
-                throw new COMException(e.GetType().FullName + Message);
+                throw new COMException(e.GetType().FullName + MensajeInactividad);
             }
             catch (Exception e) {
                 throw new COMException(e.GetType().FullName + e.Message);
@@ -146,7 +146,7 @@ namespace ComBridge
             }
             catch (TimeoutException e)
             {
-                throw new COMException(e.GetType().FullName + Message);
+                throw new COMException(e.GetType().FullName + MensajeInactividad);
             }
             catch (Exception e) {
                 throw new COMException(e.GetType().FullName + e.Message);
@@ -169,7 +169,7 @@ namespace ComBridge
             }
             catch (TimeoutException e)
             {
-                throw new COMException(e.GetType().FullName + Message);
+                throw new COMException(e.GetType().FullName + MensajeInactividad);
             }
             catch (Exception e) {
                 throw new COMException(e.GetType().FullName + e.Message);
@@ -190,7 +190,7 @@ namespace ComBridge
             }
             catch (TimeoutException e)
             {
-                throw new COMException(e.GetType().FullName + Message);
+                throw new COMException(e.GetType().FullName + MensajeInactividad);
             }
             catch (Exception e) {
                 throw new COMException(e.GetType().FullName + e.Message);
@@ -232,7 +232,7 @@ namespace ComBridge
             }
         }
 
-        private string Message = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
+        private string MensajeInactividad = "El tiempo de inactividad ha sido superado, por favor ingrese nuevamente";
 
         private ComBridge.ServiceReference.IAppServerService com;
 
@@ -301,11 +301,11 @@ namespace ComBridge
             }
             catch (CommunicationException e)
             {                
-                throw new COMException(e.GetType().FullName + Message); 
+                throw new COMException(e.GetType().FullName + MensajeInactividad); 
             }
             catch (TimeoutException e)
             {
-                throw new COMException(e.GetType().FullName + Message);
+                throw new COMException(e.GetType().FullName + MensajeInactividad);
             }
             catch (Exception e)
             {
@@ -330,11 +330,11 @@ namespace ComBridge
             }
             catch (CommunicationException e)
             {                
-                throw new COMException(e.GetType().FullName + "  " + Message);              
+                throw new COMException(e.GetType().FullName + "  " + MensajeInactividad);              
             }
             catch (TimeoutException e)
             {
-                throw new COMException(e.GetType().FullName + "  " + Message);
+                throw new COMException(e.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (Exception e)
             {
@@ -359,11 +359,11 @@ namespace ComBridge
             }
             catch (CommunicationException e)
             {                
-                throw new COMException(e.GetType().FullName + "  " + Message);             
+                throw new COMException(e.GetType().FullName + "  " + MensajeInactividad);             
             }
             catch (TimeoutException e)
             {
-                throw new COMException(e.GetType().FullName + "  " + Message);
+                throw new COMException(e.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (Exception e)
             {
@@ -392,11 +392,11 @@ namespace ComBridge
             }
             catch (CommunicationException e)
             {                
-                throw new COMException(e.GetType().FullName + "  " + Message);              
+                throw new COMException(e.GetType().FullName + "  " + MensajeInactividad);              
             }
             catch (TimeoutException e)
             {
-                throw new COMException(e.GetType().FullName + "  " + Message);
+                throw new COMException(e.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (Exception e)
             {
@@ -422,11 +422,11 @@ namespace ComBridge
             }
             catch (CommunicationException e)
             {                
-                throw new COMException(e.GetType().FullName + "  " + Message);                
+                throw new COMException(e.GetType().FullName + "  " + MensajeInactividad);                
             }
             catch (TimeoutException e)
             {
-                throw new COMException(e.GetType().FullName + "  " + Message);
+                throw new COMException(e.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (Exception e)
             {
@@ -452,11 +452,11 @@ namespace ComBridge
             }
             catch (CommunicationException e)
             {                
-                throw new COMException(e.GetType().FullName + "  " + Message);               
+                throw new COMException(e.GetType().FullName + "  " + MensajeInactividad);               
             }
             catch (TimeoutException e)
             {
-                throw new COMException(e.GetType().FullName + "  " + Message);
+                throw new COMException(e.GetType().FullName + "  " + MensajeInactividad);
             }
             catch (Exception e)
             {
